@@ -7,15 +7,13 @@ namespace UnityEngine
     public enum RigidbodyInterpolation
     {
         None,
-        Interpolate,
-        Extrapolate
+        Interpolate
     }
 
     public enum QueryTriggerInteraction
     {
         UseGlobal,
-        Ignore,
-        Collide
+        Ignore
     }
 
     public class Rigidbody : Component
