@@ -47,18 +47,13 @@ public class SceneTests
     public void PunchMovesDownAndUpAndEitherFalseStopsIt()
     {
         Host.Play();
-        ports.SetActuatorValue("Q1_4", true);
-        Example.Wait(0.1f);
-        Assert.Equal(1.9, punch.transform.position.y, 3);
-        ports.SetActuatorValue("Q1_5", false);
-        Example.Wait(0.1f);
-        Assert.Equal(1.9, punch.transform.position.y, 3);
-        ports.SetActuatorValue("Q1_5", true);
-        Example.Wait(0.2f);
-        Assert.Equal(2.1, punch.transform.position.y, 3);
-        ports.SetActuatorValue("Q1_4", false);
-        Example.Wait(0.1f);
-        Assert.Equal(2.1, punch.transform.position.y, 3);
+        // Each step: a command, then where the punch stands after the wait.
+        foreach ((string actuator, bool value, float seconds, double height) in new[] { ("Q1_4", true, 0.1f, 1.9), ("Q1_5", false, 0.1f, 1.9), ("Q1_5", true, 0.2f, 2.1), ("Q1_4", false, 0.1f, 2.1) })
+        {
+            ports.SetActuatorValue(actuator, value);
+            Example.Wait(seconds);
+            Assert.Equal(height, punch.transform.position.y, 3);
+        }
     }
 
     [Fact]
@@ -152,12 +147,18 @@ public class SceneTests
         Assert.Contains("Error: [Mechanism] ERRO: Rigidbody do Punch nulo", Log(() => ports.SetActuatorValue("Q1_4", true)));
     }
 
+    private static HttpListener ListenAsTheDevice()
+    {
+        HttpListener device = new HttpListener();
+        device.Prefixes.Add("http://127.0.0.1:80/skills/");
+        device.Start();
+        return device;
+    }
+
     [Fact]
     public async Task CommandsArePostedToTheDeviceInOrder()
     {
-        using HttpListener device = new HttpListener();
-        device.Prefixes.Add("http://127.0.0.1:80/skills/");
-        device.Start();
+        using HttpListener device = ListenAsTheDevice();
         Host.Play();
         List<string> skills = new List<string>();
         foreach ((string actuator, bool value) in new[] { ("Q1_4", true), ("Q1_4", false), ("Q1_6", true), ("Q1_7", false) })
@@ -186,9 +187,7 @@ public class SceneTests
     [Fact]
     public async Task WithTheToggleOffNothingIsPosted()
     {
-        using HttpListener device = new HttpListener();
-        device.Prefixes.Add("http://127.0.0.1:80/skills/");
-        device.Start();
+        using HttpListener device = ListenAsTheDevice();
         Host.SetField(mechanism, "enviarPostsHttpControladoPelaUI", false);
         Host.Play();
         ports.SetActuatorValue("Q1_4", true);
