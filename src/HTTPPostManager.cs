@@ -21,9 +21,9 @@ public class HTTPPostManager : MonoBehaviour
     // Coroutine para realizar o POST
     private IEnumerator PostRequestCoroutine(string skill)
     {
-        string urlWithParams = "http://" + ipAddress +":80/skills?skill=" + skill;
+        string urlWithParams = "http://" + ipAddress +":80/skills?skill=" + System.Uri.EscapeDataString(skill);
 
-        UnityWebRequest request = new UnityWebRequest(urlWithParams, UnityWebRequest.kHttpVerbPOST);
+        using UnityWebRequest request = new UnityWebRequest(urlWithParams, UnityWebRequest.kHttpVerbPOST);
 
 
         // Enviar a requisição e aguardar a resposta

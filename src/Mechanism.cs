@@ -143,9 +143,9 @@ public class Mechanism : MonoBehaviour
                 if (boxSupportCheckOffset == Vector3.zero)
                 {
                     // Places the check just under the box's bottom face. Example: bounds extents.y
-                    // of 0.5 gives an offset of (0, -0.505, 0). Bounds are world-space, but the
-                    // offset is applied in the box's local space.
-                    boxSupportCheckOffset = Vector3.down * (boxCollider.bounds.extents.y + 0.005f);
+                    // of 0.5 gives an offset of (0, -0.505, 0). Bounds are world-space, so the
+                    // height is divided by the box's scale to give the offset in its local space.
+                    boxSupportCheckOffset = Vector3.down * ((boxCollider.bounds.extents.y + 0.005f) / box.transform.lossyScale.y);
                 }
                 if (boxSupportCheckHalfExtents == Vector3.zero)
                 {
@@ -201,8 +201,8 @@ public class Mechanism : MonoBehaviour
         if (box == null || boxRigidbody == null) return;
 
         // Interpolation is switched off during the teleport so the render does not blend from the
-        // old pose to the new one. It is restored after the next physics step.
-        RigidbodyInterpolation interpolationToRestore = boxRigidbody.interpolation;
+        // old pose to the new one. The scene's setting is restored after the next physics step.
+        RigidbodyInterpolation interpolationToRestore = initialBoxInterpolation;
         boxRigidbody.interpolation = RigidbodyInterpolation.None;
 
         if (boxResetPoint != null)
@@ -232,7 +232,7 @@ public class Mechanism : MonoBehaviour
     {
         if (punch == null || punchRigidbody == null) return;
 
-        RigidbodyInterpolation interpolationToRestore = punchRigidbody.interpolation;
+        RigidbodyInterpolation interpolationToRestore = initialPunchInterpolation;
         punchRigidbody.interpolation = RigidbodyInterpolation.None;
 
         if (punchResetPoint != null)

@@ -105,6 +105,16 @@ public class SceneTests
     }
 
     [Fact]
+    public void AScaledBoxRestingOnTheBeltIsPushed()
+    {
+        box.transform.localScale = new Vector3(1f, 2f, 1f);
+        box.transform.position = new Vector3(-1f, 1.1f, 0f);
+        Host.Play();
+        ports.SetActuatorValue("Q1_6", true);
+        Assert.True(box.GetComponent<Rigidbody>().linearVelocity.x > 0f);
+    }
+
+    [Fact]
     public void SensorsSetTheFlagsAndReadBack()
     {
         Host.Play();
@@ -136,6 +146,12 @@ public class SceneTests
         Assert.Equal(RigidbodyInterpolation.None, box.GetComponent<Rigidbody>().interpolation);
         Host.Step();
         Assert.Equal(new Vector3(-1f, 0.6f, 0f), box.transform.position);
+        Assert.Equal(RigidbodyInterpolation.Interpolate, box.GetComponent<Rigidbody>().interpolation);
+
+        // Two resets in one frame still restore the interpolation set in the scene.
+        mechanism.ResetMechanismState();
+        mechanism.ResetMechanismState();
+        Host.Step();
         Assert.Equal(RigidbodyInterpolation.Interpolate, box.GetComponent<Rigidbody>().interpolation);
     }
 

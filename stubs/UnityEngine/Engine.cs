@@ -71,9 +71,12 @@ namespace UnityEngine
     {
         public Vector3 position { get; set; }
         public Quaternion rotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+        // No parents here, so the world scale is the local one.
+        public Vector3 lossyScale => localScale;
         public Vector3 right => rotation * Vector3.right;
 
-        public Vector3 TransformPoint(Vector3 point) => position + rotation * point;
+        public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(point, localScale);
     }
 
     public class MonoBehaviour : Component

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbPOST = "POST";
 
@@ -50,6 +50,11 @@ namespace UnityEngine.Networking
                 operation.done = true;
             });
             return operation;
+        }
+
+        // Nothing native is held here to release.
+        public void Dispose()
+        {
         }
     }
 }

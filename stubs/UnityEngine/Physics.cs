@@ -35,7 +35,7 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
-        public override Bounds bounds => new Bounds(transform.position, size * 0.5f);
+        public override Bounds bounds => new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale) * 0.5f);
     }
 
     public static class Physics
