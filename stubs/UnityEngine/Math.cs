@@ -60,7 +60,7 @@ namespace UnityEngine
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => new Matrix4x4 { translation = pos, rotation = q, scale = s };
 
-        public Vector3 MultiplyPoint(Vector3 point) => translation + rotation * new Vector3(point.x * scale.x, point.y * scale.y, point.z * scale.z);
+        public Vector3 MultiplyPoint(Vector3 point) => translation + rotation * Vector3.Scale(point, scale);
     }
 
     public record struct Color(float r, float g, float b, float a)
