@@ -46,11 +46,11 @@ public class FPSLimiter : MonoBehaviour
     /// Passing true turns VSync on. On most platforms Unity then ignores targetFrameRate and paces
     /// frames to the display instead.
     /// </summary>
-    public void SetTargetFPS(int newTargetFPS, bool neuenableVSyncOption)
+    public void SetTargetFPS(int newTargetFPS, bool enableVSync)
     {
         targetFPS = newTargetFPS;
-        disableVSync = !neuenableVSyncOption;
-        if (neuenableVSyncOption) {
+        disableVSync = !enableVSync;
+        if (enableVSync) {
             // ApplyFPSLimit only ever sets vSyncCount to 0, so turning VSync back on has to happen
             // here.
             QualitySettings.vSyncCount = 1;
