@@ -202,7 +202,6 @@ public class Mechanism : MonoBehaviour
 
         // Interpolation is switched off during the teleport so the render does not blend from the
         // old pose to the new one. The scene's setting is restored after the next physics step.
-        RigidbodyInterpolation interpolationToRestore = initialBoxInterpolation;
         boxRigidbody.interpolation = RigidbodyInterpolation.None;
 
         if (boxResetPoint != null)
@@ -225,14 +224,13 @@ public class Mechanism : MonoBehaviour
         boxRigidbody.linearVelocity = Vector3.zero;
         boxRigidbody.angularVelocity = Vector3.zero;
 
-        StartCoroutine(RestoreInterpolation(boxRigidbody, interpolationToRestore));
+        StartCoroutine(RestoreInterpolation(boxRigidbody, initialBoxInterpolation));
     }
 
     private void ResetPunchState()
     {
         if (punch == null || punchRigidbody == null) return;
 
-        RigidbodyInterpolation interpolationToRestore = initialPunchInterpolation;
         punchRigidbody.interpolation = RigidbodyInterpolation.None;
 
         if (punchResetPoint != null)
@@ -249,7 +247,7 @@ public class Mechanism : MonoBehaviour
         punchRigidbody.linearVelocity = Vector3.zero;
         punchRigidbody.angularVelocity = Vector3.zero;
         
-        StartCoroutine(RestoreInterpolation(punchRigidbody, interpolationToRestore));
+        StartCoroutine(RestoreInterpolation(punchRigidbody, initialPunchInterpolation));
     }
 
     private IEnumerator RestoreInterpolation(Rigidbody rb, RigidbodyInterpolation previousInterpolationSetting)
